@@ -1,0 +1,27 @@
+namespace EvviLin
+{
+    public class LanguageManager
+    {
+        public static string Language
+        {
+            set
+            {
+                _LanguageID = value;
+            }
+        }
+
+        public static string GetLanguage(string moduleID, string id, string languageID)
+        {
+            return Torvoza.Eip.LanguageManager.GetLanguage(moduleID, id);
+        }
+
+        public static string GetLanguage(string moduleID, string id)
+        {
+            string lan = _LanguageID;
+            string result = GetLanguage(moduleID, id, lan);
+            return result;
+        }
+
+        private static string _LanguageID = "A";
+    }
+}
