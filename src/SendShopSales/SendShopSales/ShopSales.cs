@@ -6,10 +6,9 @@ using System.Runtime.InteropServices;//加以引用
 using System.Data;
 using System.Diagnostics;//加以引用
 
-using DorvitecLibGenericBusiness;
 using Dorvitec.Generic;
 using Dorvitec.Generic.WsDorvitecModule;
-using Dorvitec.Generic.DBLayer;
+using Dorvitec.Generic.WsDorvitecGeneric;
 using EvviLin;
 using Dorvitec.LocalBusiness;
 

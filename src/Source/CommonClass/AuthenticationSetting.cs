@@ -1,7 +1,4 @@
 using System.Windows.Forms;
-using Torvoza.Eip.LanguageManager;
-using Torvoza.Common.GenericCommon;
-using Torvoza.Common;
 
 namespace EvviLin
 {
