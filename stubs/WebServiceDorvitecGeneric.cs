@@ -51,11 +51,11 @@ namespace Dorvitec.Generic.WsDorvitecGeneric
         public SalesMan GetSalesManByCustomerGroup(string salesManId, string customerId)
         {
             DataSet ds = Open();
-            string group = Rows(ds, "Customer", "CustomerId", customerId).Select(r => r["CustomerGroup"].ToString()).FirstOrDefault();
-            DataRow salesMan = Rows(ds, "SalesMan", "SalesManId", salesManId)
-                .FirstOrDefault(s => Rows(ds, "Customer", "CustomerId", s["CustomerId"].ToString()).Any(c => group != null && c["CustomerGroup"].ToString() == group));
             if (ds == null)
                 return null;
+            string group = Rows(ds, "Customer", "CustomerId", customerId).Select(r => r["CustomerGroup"].ToString()).FirstOrDefault();
+            DataRow salesMan = Rows(ds, "SalesMan", "SalesManId", salesManId)
+                .FirstOrDefault(s => Rows(ds, "Customer", "CustomerId", s["CustomerId"].ToString()).Any(c => c["CustomerGroup"].ToString() == group));
             if (salesMan == null)
             {
                 Answer(0, "营业员 " + salesManId + " 不在客户 " + customerId + " 的组内");
