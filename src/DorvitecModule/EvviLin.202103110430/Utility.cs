@@ -665,7 +665,7 @@ namespace EvviLin
                 {
                     dtGoodsrow = rows[0];
                     dtGoodsrow["Pre_Discount"] = GenericObject.ConvertToDecimal(CheckDetail.Rows[i]["RetailPrice"]) == 0 ? 0 : Math.Round(GenericObject.ConvertToDecimal(CheckDetail.Rows[i]["pre_discountprice"]) / GenericObject.ConvertToDecimal(CheckDetail.Rows[i]["RetailPrice"]), 2);
-                    dtGoodsrow["Pre_DiscountAmount"] = Math.Round(GenericObject.ConvertToDecimal(CheckDetail.Rows[i]["pre_discountprice"]) * GenericObject.ConvertToInt(CheckDetail.Rows[i]["Quantity"]), 2);
+                    dtGoodsrow["Pre_DiscountAmount"] = GenericObject.ConvertToDecimal(dtGoodsrow["Pre_DiscountAmount"]) + Math.Round(GenericObject.ConvertToDecimal(CheckDetail.Rows[i]["pre_discountprice"]) * GenericObject.ConvertToInt(CheckDetail.Rows[i]["Quantity"]), 2);
                 }
 
                 DataRow dtDetailrow = dtCheckDetail.NewRow();
@@ -2800,7 +2800,7 @@ namespace EvviLin
                         {
                             length = barcode.Length;
                         }
-                        result = barcode.Substring(GenericObject.ConvertToInt(startindex) - 1, length); 
+                        result = barcode.Substring(GenericObject.ConvertToInt(startindex) - 1, length - GenericObject.ConvertToInt(startindex) + 1); 
                     }
                 }
                 else
@@ -2825,7 +2825,7 @@ namespace EvviLin
                         }
                         else
                         {
-                            if (start - 1 >= 0 && (length - start + 1) >= 0 && (start - 1) <= result.Length && (length - start + 1) <= result.Length)
+                            if (start - 1 >= 0 && (length - start + 1) >= 0 && length <= barcode.Length)
                                 result = barcode.Substring(start - 1, length - start + 1);
                         }
 
@@ -3044,7 +3044,7 @@ namespace EvviLin
             {
                 title = "错误信息";
             }
-            DevExpress.XtraEditors.XtraMessageBox.Show(Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            DevExpress.XtraEditors.XtraMessageBox.Show(Message, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         /// <summary>
@@ -3058,7 +3058,7 @@ namespace EvviLin
             {
                 title = "警告信息";
             }
-            DevExpress.XtraEditors.XtraMessageBox.Show(Message, "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            DevExpress.XtraEditors.XtraMessageBox.Show(Message, title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
 
@@ -3134,7 +3134,7 @@ namespace EvviLin
             {
                 DataTable dt = (DataTable)dg.DataSource;
                 DataTable dt2 = dt.Copy();
-                dt2.Rows.RemoveAt(focusedRowHandle);
+                dt2.Rows.RemoveAt(dt.Rows.IndexOf(drFocused));
                 string filter = ColumnName + "='" + var + "'";
                 DataRow[] dr = dt2.Select(filter);
                 if (dr != null && dr.Length >= 1)
@@ -3174,7 +3174,7 @@ namespace EvviLin
             {
                 DataTable dt = (DataTable)dg.DataSource;
                 DataTable dt2 = dt.Copy();
-                dt2.Rows.RemoveAt(focusedRowHandle);
+                dt2.Rows.RemoveAt(dt.Rows.IndexOf(drFocused));
                 string filter = " ";
                 for (int i = 0; i < Cols.Length; i++)
                 {
@@ -3214,7 +3214,7 @@ namespace EvviLin
             foreach (DataRow dr in dt.Rows)
             {
                 var = GenericObject.ConvertToString(dr[fieldName]);
-                result += result == "" ? var : "," + var;
+                result += result == "" ? var : separator + var;
             }
             return result;
         }
@@ -3975,8 +3975,10 @@ namespace EvviLin
             }
             finally
             {
-                rBook.Close(false, "", false);
-                objExcel.Quit();
+                if (rBook != null)
+                    rBook.Close(false, "", false);
+                if (objExcel != null)
+                    objExcel.Quit();
             }
         }
 
@@ -4434,19 +4436,23 @@ namespace EvviLin
             rKey = Registry.CurrentUser.OpenSubKey(registryPath2007, true);
             if (rKey != null && rKey.GetValue("ExtensionHardening", "").ToString().Trim() != "0")
             {
-                rKey.CreateSubKey(@"ExtensionHardening");
+                rKey.CreateSubKey(@"ExtensionHardening").Close();
                 rKey.SetValue("ExtensionHardening", 0);
                 GenericObject.WriteTextLog("2007 0");
             }
+            if (rKey != null)
+                rKey.Close();
 
             string registryPath2010 = @"Software\Microsoft\Office\14.0\Excel\Security";
             if (is64Bit) registryPath2010 = @"Software\wow6432node\Microsoft\Office\14.0\Excel\Security";
             rKey = Registry.CurrentUser.OpenSubKey(registryPath2010, true);
             if (rKey != null && rKey.GetValue("ExtensionHardening", "").ToString().Trim() != "0")
             {
-                rKey.CreateSubKey(@"ExtensionHardening");
+                rKey.CreateSubKey(@"ExtensionHardening").Close();
                 rKey.SetValue("ExtensionHardening", 0);
             }
+            if (rKey != null)
+                rKey.Close();
         }
 
         public static int GetComboboxListIndex(RepositoryItemComboBox cbo, string value, string separator)
@@ -4517,13 +4523,13 @@ namespace EvviLin
             }
             dt.Columns.Add("差异数$合计", typeof(int), "ISNULL([当前库存数$合计],0) -ISNULL([当前数量$合计],0)");
 
-            foreach (DataRow dr in dsBill.Tables["GoodsTable"].Rows)
+            foreach (DataRow dr in dsBill.Tables["ColorLongSizeTable"].Rows)
             {
                 if (dr.RowState == DataRowState.Deleted)
                 {
                     continue;
                 }
-                DataRow[] rows = dsBill.Tables["GoodsTable"].Select(" PrimaryKey = '" + dr["PrimaryKey"].ToString() + "' ");
+                DataRow[] rows = dsBill.Tables["GoodsTable"].Select(" PrimaryKey = '" + dr["ForeignKey"].ToString() + "' ");
                 if (rows.Length > 0)
                 {
                     goodsNo = rows[0]["GoodsID"].ToString();
