@@ -114,6 +114,7 @@ namespace EvviLin
                     sale.CheckVipAmount[i].Amount = Convert.ToDecimal(dtVipPayment.Rows[i]["Payment"]);
                 }
             }
+            sale.CheckVipAmount = Array.FindAll(sale.CheckVipAmount, vip => vip != null);//去掉未付款的空项
 
             /* 
              * 新会员积分制度
