@@ -328,9 +328,9 @@ namespace EvviLin
             }
             else
             {
-                if (dorvitecGeneric.ReturnID < -100)
+                if (dorvitecModule.ReturnID < -100)
                 {
-                    XtraMessageBox.Show(dorvitecGeneric.ReturnMessage,
+                    XtraMessageBox.Show(dorvitecModule.ReturnMessage,
                                         "无法连接到服务器",
                                          MessageBoxButtons.OK,
                                          MessageBoxIcon.Asterisk);
