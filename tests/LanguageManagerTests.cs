@@ -10,8 +10,8 @@ namespace EvviLin.Tests
         public void GetLanguageGivesThePacksTextOrTheId()
         {
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.xml"), "<Pack>" +
-                "<Language><ModuleID>Sales</ModuleID><ID>btnSave</ID><Text>保存</Text></Language>" +
-                "<Language><ModuleID>Stock</ModuleID><ID>btnSave</ID><Text>存盘</Text></Language>" +
+                "<Language><LanguageID>A</LanguageID><ModuleID>Sales</ModuleID><ID>btnSave</ID><Text>保存</Text></Language>" +
+                "<Language><LanguageID>B</LanguageID><ModuleID>Stock</ModuleID><ID>btnSave</ID><Text>存盘</Text></Language>" +
                 "</Pack>");
 
             Assert.Equal("保存", LanguageManager.GetLanguage("Sales", "btnSave"));

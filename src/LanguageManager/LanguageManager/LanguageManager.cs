@@ -12,7 +12,7 @@ namespace EvviLin
 
         public static string GetLanguage(string moduleID, string id, string languageID)
         {
-            return Torvoza.Eip.LanguageManager.GetLanguage(moduleID, id);
+            return Torvoza.Eip.LanguageManager.GetLanguage(moduleID, id, languageID);
         }
 
         public static string GetLanguage(string moduleID, string id)
