@@ -36,16 +36,16 @@ namespace EvviLin
         /// <summary>
         /// 实现调用服务器方法
         /// </summary>
-        private static WebServiceDorvitecGeneric _WregentGeneric = null;
-        private static WebServiceDorvitecGeneric WregentGeneric
+        private static WebServiceDorvitecGeneric _DorvitecGeneric = null;
+        private static WebServiceDorvitecGeneric DorvitecGeneric
         {
             get
             {
-                if (_WregentGeneric == null)
+                if (_DorvitecGeneric == null)
                 {
-                    _WregentGeneric = new WebServiceDorvitecGeneric();
+                    _DorvitecGeneric = new WebServiceDorvitecGeneric();
                 }
-                return _WregentGeneric;
+                return _DorvitecGeneric;
             }
         }
 
@@ -82,7 +82,7 @@ namespace EvviLin
                 return true;
             }
 
-            DateTime PosBalanceDate = WregentGeneric.GetPosBalaceDate(CustomerID);
+            DateTime PosBalanceDate = DorvitecGeneric.GetPosBalaceDate(CustomerID);
 
             if (BillDate.Date > PosBalanceDate.Date)
             {
@@ -189,7 +189,7 @@ namespace EvviLin
                     goodsID = GenericObject.ConvertToString(rows[0]["GoodsID"]);
                     goodsName = GenericObject.ConvertToString(rows[0]["GoodsName"]);
                 }
-                sizeList = WregentGeneric.GetGoodsSizeList(goodsID);
+                sizeList = DorvitecGeneric.GetGoodsSizeList(goodsID);
                 rows = dsOrigin.Tables["GoodsTable"].Select(" GoodsID = '" + goodsID + "' ");
                 if (rows.Length > 0)
                 {
@@ -259,7 +259,7 @@ namespace EvviLin
                     goodsID = GenericObject.ConvertToString(rows[0]["GoodsID"]);
                     goodsName = GenericObject.ConvertToString(rows[0]["GoodsName"]);
                 }
-                sizeList = WregentGeneric.GetGoodsSizeList(goodsID);
+                sizeList = DorvitecGeneric.GetGoodsSizeList(goodsID);
                 if (dr["IsInAccept"] == DBNull.Value || !Convert.ToBoolean(dr["IsInAccept"]))
                 {
                     for (int i = 1; i <= sizeList.Length; i++)
@@ -517,7 +517,7 @@ namespace EvviLin
                             dtrowCheck["VipIntegralAmount"] = dr["IntegralAmount"];
                         }
                     }
-                    dtrowCheck["PrintDate"] = WregentGeneric.GetServerDate();
+                    dtrowCheck["PrintDate"] = DorvitecGeneric.GetServerDate();
                 }
 
                 Money = Pos.Rows[0]["Money"].ToString();
@@ -567,7 +567,7 @@ namespace EvviLin
             DataRow dtPayrow;
             DataTable dtPayment = clsCheck.GetPayment(localCheckID);
 
-            bool validUsePrice = WregentGeneric.GetOptions("IsPrintGoodsRemark").Trim() == "1";
+            bool validUsePrice = DorvitecGeneric.GetOptions("IsPrintGoodsRemark").Trim() == "1";
 
             StringBuilder CheckPayString = new StringBuilder();
 
@@ -850,7 +850,7 @@ namespace EvviLin
         {
             DataRow[] dr = null;
             DataRow drrow = null;
-            string Check2 = WregentGeneric.GetOptions("IsMergePrintBill").Trim();
+            string Check2 = DorvitecGeneric.GetOptions("IsMergePrintBill").Trim();
             if (Check2 != "1")
             {
                 return dsSource;
@@ -892,7 +892,7 @@ namespace EvviLin
         {
             DataRow[] dr = null;
             DataRow drrow = null;
-            string Check2 = WregentGeneric.GetOptions("IsMergePrintBill").Trim();
+            string Check2 = DorvitecGeneric.GetOptions("IsMergePrintBill").Trim();
             if (Check2 != "1")
             {
                 return dsSource;
@@ -1101,7 +1101,7 @@ namespace EvviLin
         public static bool ExistGoodsID(DataTable dtDetail, string goodsID, ref int existIndex)
         {
             goodsID = GenericObject.ConvertSBCCaseToDBCCase(goodsID);
-            int index = WregentGeneric.LocateRowByMultipleValues(dtDetail, new string[] { "GoodsID" }, new object[] { goodsID });
+            int index = DorvitecGeneric.LocateRowByMultipleValues(dtDetail, new string[] { "GoodsID" }, new object[] { goodsID });
             existIndex = index + 1;
             return index >= 0;
         }
@@ -1117,7 +1117,7 @@ namespace EvviLin
                 selfIndex = dtTemp.Rows.IndexOf(selfRow);
                 dtTemp.Rows.Remove(selfRow);
             }
-            int index = WregentGeneric.LocateRowByMultipleValues(dtTemp, new string[] { "GoodsID" }, new object[] { goodsID });
+            int index = DorvitecGeneric.LocateRowByMultipleValues(dtTemp, new string[] { "GoodsID" }, new object[] { goodsID });
             existIndex = index + 1;
             if (index >= selfIndex)
             {
@@ -1137,7 +1137,7 @@ namespace EvviLin
                 selfIndex = dtTemp.Rows.IndexOf(selfRow);
                 dtTemp.Rows.Remove(selfRow);
             }
-            int index = WregentGeneric.LocateRowByMultipleValues(dtTemp, new string[] { "GoodsID", "CartonMark" }, new object[] { goodsID, var });
+            int index = DorvitecGeneric.LocateRowByMultipleValues(dtTemp, new string[] { "GoodsID", "CartonMark" }, new object[] { goodsID, var });
             existIndex = index + 1;
             if (index >= selfIndex)
             {
@@ -1282,42 +1282,42 @@ namespace EvviLin
         public static Dorvitec.Generic.WsDorvitecModule.BillDetail3[] SetBillGoodsObject(DataTable dt)
         {
             int n = dt.Rows.Count;
-            Dorvitec.Generic.WsDorvitecModule.BillDetail3[] odjList = new Dorvitec.Generic.WsDorvitecModule.BillDetail3[n];
+            Dorvitec.Generic.WsDorvitecModule.BillDetail3[] objList = new Dorvitec.Generic.WsDorvitecModule.BillDetail3[n];
             int i = 0;
             foreach (DataRow dr in dt.Rows)
             {
-                odjList[i] = new Dorvitec.Generic.WsDorvitecModule.BillDetail3();
+                objList[i] = new Dorvitec.Generic.WsDorvitecModule.BillDetail3();
                 if (dr.RowState == DataRowState.Deleted)
                 {
-                    odjList[i].DetailId = dr["PrimaryKey", DataRowVersion.Original].ToString();
+                    objList[i].DetailId = dr["PrimaryKey", DataRowVersion.Original].ToString();
                 }
                 else
                 {
-                    odjList[i].DetailId = dr["PrimaryKey"].ToString();
-                    odjList[i].GoodsId = dr["GoodsID"].ToString();
-                    odjList[i].Number = Convert.ToInt32(dr["Counts"]);
-                    odjList[i].RetailPrice = GenericObject.ConvertToDecimal(dr["RetailPrice"]);
-                    odjList[i].BalancePrice = GenericObject.ConvertToDecimal(dr["BalancePrice"]);
-                    odjList[i].Discount = GenericObject.ConvertToDecimal(dr["Discount"]);
+                    objList[i].DetailId = dr["PrimaryKey"].ToString();
+                    objList[i].GoodsId = dr["GoodsID"].ToString();
+                    objList[i].Number = Convert.ToInt32(dr["Counts"]);
+                    objList[i].RetailPrice = GenericObject.ConvertToDecimal(dr["RetailPrice"]);
+                    objList[i].BalancePrice = GenericObject.ConvertToDecimal(dr["BalancePrice"]);
+                    objList[i].Discount = GenericObject.ConvertToDecimal(dr["Discount"]);
                 }
                 switch (dr.RowState)
                 {
                     case DataRowState.Added:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Add;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Add;
                         break;
                     case DataRowState.Deleted:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Delete;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Delete;
                         break;
                     case DataRowState.Modified:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Modify;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Modify;
                         break;
                     default:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.NotChanged;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.NotChanged;
                         break;
                 }
                 i++;
             }
-            return odjList;
+            return objList;
         }
 
         /// <summary>
@@ -1328,50 +1328,50 @@ namespace EvviLin
         public static Dorvitec.Generic.WsDorvitecModule.BillDetail2[] SetBillDetailObject(DataTable dt, int maxSizeCount)
         {
             int n = dt.Rows.Count;
-            Dorvitec.Generic.WsDorvitecModule.BillDetail2[] odjList = new Dorvitec.Generic.WsDorvitecModule.BillDetail2[n];
+            Dorvitec.Generic.WsDorvitecModule.BillDetail2[] objList = new Dorvitec.Generic.WsDorvitecModule.BillDetail2[n];
             int i = 0;
             foreach (DataRow dr in dt.Rows)
             {
-                odjList[i] = new Dorvitec.Generic.WsDorvitecModule.BillDetail2();
+                objList[i] = new Dorvitec.Generic.WsDorvitecModule.BillDetail2();
                 if (dr.RowState == DataRowState.Deleted)
                 {
-                    odjList[i].DetailId = dr["ForeignKey", DataRowVersion.Original].ToString();
-                    odjList[i].AutoId = Convert.ToInt32(dr["PrimaryKey", DataRowVersion.Original]);
+                    objList[i].DetailId = dr["ForeignKey", DataRowVersion.Original].ToString();
+                    objList[i].AutoId = Convert.ToInt32(dr["PrimaryKey", DataRowVersion.Original]);
                 }
                 else
                 {
-                    odjList[i].DetailId = dr["ForeignKey"].ToString();
-                    odjList[i].AutoId = Convert.ToInt32(dr["PrimaryKey"]);
-                    odjList[i].ColorId = dr["ColorID"].ToString().Split(' ')[0];
-                    odjList[i].ColorName = dr["ColorName"].ToString();
-                    odjList[i].GoodsLong = dr["GoodsLong"].ToString();
-                    odjList[i].SizeNumber = new int[maxSizeCount];
+                    objList[i].DetailId = dr["ForeignKey"].ToString();
+                    objList[i].AutoId = Convert.ToInt32(dr["PrimaryKey"]);
+                    objList[i].ColorId = dr["ColorID"].ToString().Split(' ')[0];
+                    objList[i].ColorName = dr["ColorName"].ToString();
+                    objList[i].GoodsLong = dr["GoodsLong"].ToString();
+                    objList[i].SizeNumber = new int[maxSizeCount];
                     for (int j = 1; j <= maxSizeCount; j++)
                     {
                         if (dr["s" + j.ToString()] == DBNull.Value)
-                            odjList[i].SizeNumber[j - 1] = 0;
+                            objList[i].SizeNumber[j - 1] = 0;
                         else
-                            odjList[i].SizeNumber[j - 1] = Convert.ToInt32(dr["s" + j.ToString()]);
+                            objList[i].SizeNumber[j - 1] = Convert.ToInt32(dr["s" + j.ToString()]);
                     }
                 }
                 switch (dr.RowState)
                 {
                     case DataRowState.Added:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Add;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Add;
                         break;
                     case DataRowState.Deleted:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Delete;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Delete;
                         break;
                     case DataRowState.Modified:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Modify;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.Modify;
                         break;
                     default:
-                        odjList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.NotChanged;
+                        objList[i].ObjectState = Dorvitec.Generic.WsDorvitecModule.ObjectState.NotChanged;
                         break;
                 }
                 i++;
             }
-            return odjList;
+            return objList;
         }
 
         /// <summary>
@@ -1417,7 +1417,7 @@ namespace EvviLin
             decimal balancePrice = 0;
             if (status != "赠送" && status != "赠送退货")
             {
-                balancePrice = WregentGeneric.GetBalancePriceByRetail(customerID, GenericObject.ConvertToString(dr["GoodsId"]),
+                balancePrice = DorvitecGeneric.GetBalancePriceByRetail(customerID, GenericObject.ConvertToString(dr["GoodsId"]),
                     GenericObject.ConvertToString(dr["ColorId"]), GenericObject.ConvertToString(dr["GoodsLong"]), GenericObject.ConvertToString(dr["GoodsSize"]));
 
                 if (balancePrice == -1) //如果未取到批发价，用零售单价乘买场折扣
@@ -1439,7 +1439,7 @@ namespace EvviLin
             decimal balancePrice = 0;
             if (status != "赠送" && status != "赠送退货")
             {
-                balancePrice = WregentGeneric.GetBalancePriceByRetailOffline(customerID, GenericObject.ConvertToString(dr["GoodsId"]),
+                balancePrice = DorvitecGeneric.GetBalancePriceByRetailOffline(customerID, GenericObject.ConvertToString(dr["GoodsId"]),
                     GenericObject.ConvertToString(dr["ColorId"]), GenericObject.ConvertToString(dr["GoodsLong"]), 
                     GenericObject.ConvertToString(dr["GoodsSize"]));
 
@@ -1458,13 +1458,13 @@ namespace EvviLin
             decimal balancePrice = 0;
             if (status != "赠送" && status != "赠送退货")
             {
-                balancePrice = WregentGeneric.GetBalancePriceByRetailOffline(customerID, goodsNo, colorID, goodsLong, size);
+                balancePrice = DorvitecGeneric.GetBalancePriceByRetailOffline(customerID, goodsNo, colorID, goodsLong, size);
 
                 if (balancePrice == -1) //如果未取到批发价，用零售单价乘买场折扣
                 {
-                    Dorvitec.Generic.WsDorvitecGeneric.Goods goods = WregentGeneric.GetGoods(goodsNo);
+                    Dorvitec.Generic.WsDorvitecGeneric.Goods goods = DorvitecGeneric.GetGoods(goodsNo);
                     string brand =  goods.Brand ;
-                    decimal mp = WregentGeneric.GetMarketPlaceDiscount(goodsNo, customerID,
+                    decimal mp = DorvitecGeneric.GetMarketPlaceDiscount(goodsNo, customerID,
                             goods.Reserve1, brand);
                     balancePrice = discountPrice * GenericObject.ConvertToDecimal(mp);
                 }
@@ -1482,7 +1482,7 @@ namespace EvviLin
         {
             bool returnValue = false;
 
-            bool dateExists = WregentGeneric.IsExistsModule(moduleID);
+            bool dateExists = DorvitecGeneric.IsExistsModule(moduleID);
             bool allowEditBillBuildDateRoles = RightAddList.IsHaveModuleRightStatic("AllowEditBillBuildDate");
 
             if (!dateExists)
@@ -1522,14 +1522,14 @@ namespace EvviLin
         {
             //零售价
 
-            DataSet dsPrice = WregentGeneric.GetPriceByRetail(customerID, goodsNo);
+            DataSet dsPrice = DorvitecGeneric.GetPriceByRetail(customerID, goodsNo);
             if (dsPrice != null && dsPrice.Tables[0].Rows.Count > 0)
             {
                 setRow["RetailPrice"] = dsPrice.Tables[0].Rows[0]["UnitPrice"];
             }
 
             //批发价
-            Dorvitec.Generic.WsDorvitecGeneric.CustomerGoodsPrice price = WregentGeneric.GetPriceByBatch(customerID, goodsNo);
+            Dorvitec.Generic.WsDorvitecGeneric.CustomerGoodsPrice price = DorvitecGeneric.GetPriceByBatch(customerID, goodsNo);
             if (price != null)
             {
                 setRow["BalancePrice"] = price.BuPrice;
@@ -1539,7 +1539,7 @@ namespace EvviLin
         private static void SetBillPriceWhenEnterGoodsRetail(string customerID, string goodsNo, DataRow setRow)
         {
             //零售价
-            DataSet ds = WregentGeneric.GetPriceByRetail(customerID, goodsNo);
+            DataSet ds = DorvitecGeneric.GetPriceByRetail(customerID, goodsNo);
             if (ds != null && ds.Tables[0].Rows.Count > 0)
             {
                 setRow["RetailPrice"] = ds.Tables[0].Rows[0]["UnitPrice"];
@@ -1653,7 +1653,7 @@ namespace EvviLin
                 //批发价
                 if (dtBatchPrice == null)
                 {
-                    decimal lowerBalancePrice = WregentGeneric.GetDealeReturnBalancePrice(customerID, goodsNo);
+                    decimal lowerBalancePrice = DorvitecGeneric.GetDealeReturnBalancePrice(customerID, goodsNo);
                     setRow["BalancePrice"] = lowerBalancePrice;
                 }
                 else
@@ -1873,10 +1873,10 @@ namespace EvviLin
                 Assembly asem = Assembly.LoadFile(remindModuleDir);
                 if (asem != null)
                 {
-                    DataSet ds = WregentGeneric.GetGoodsTiDai(goodsNo);
-                    if (WregentGeneric.ReturnID < 0)
+                    DataSet ds = DorvitecGeneric.GetGoodsTiDai(goodsNo);
+                    if (DorvitecGeneric.ReturnID < 0)
                     {
-                        MessageBox.Show(WregentGeneric.ReturnMessage, "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        MessageBox.Show(DorvitecGeneric.ReturnMessage, "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
                     }
                     if (ds == null || ds.Tables[0] == null || ds.Tables[0].Rows.Count == 0)
@@ -2079,7 +2079,7 @@ namespace EvviLin
 
         public static DataSet BillCheckStockByWarehouse(string warehouseNo, DataSet dsBill, int sizeCount)
         {
-            Dorvitec.Generic.WsDorvitecGeneric.Warehouse wh = WregentGeneric.GetWarehouse(warehouseNo);
+            Dorvitec.Generic.WsDorvitecGeneric.Warehouse wh = DorvitecGeneric.GetWarehouse(warehouseNo);
             if (wh.AllowMinusStock)
             {
                 return null;
@@ -2204,7 +2204,7 @@ namespace EvviLin
         /// <returns></returns>
         public static DataSet BillCheckStockByWarehouseNotJustAllowMinusStock(string warehouseNo, DataSet dsBill, int sizeCount, bool isNegativeNoCheck)
         {
-            Dorvitec.Generic.WsDorvitecGeneric.Warehouse wh = WregentGeneric.GetWarehouse(warehouseNo);
+            Dorvitec.Generic.WsDorvitecGeneric.Warehouse wh = DorvitecGeneric.GetWarehouse(warehouseNo);
 
             bool bEnabelStar = GlobalDorvitec.CacheManager.GetOption("IsSaveToTempTable").Trim() == "1";
 
@@ -2341,7 +2341,7 @@ namespace EvviLin
         {
             if (IsAllowMinusStock)
             {
-                Dorvitec.Generic.WsDorvitecGeneric.Warehouse wh = WregentGeneric.GetWarehouse(warehouseNo);
+                Dorvitec.Generic.WsDorvitecGeneric.Warehouse wh = DorvitecGeneric.GetWarehouse(warehouseNo);
                 if (wh.AllowMinusStock)
                 {
                     return null;
@@ -2779,7 +2779,7 @@ namespace EvviLin
         {
             if (string.IsNullOrEmpty(barcode)) return barcode;
 
-            if (WregentGeneric.IsExistBarcode(GlobalDorvitec.GlobalDorvitecObject.UserID, barcode))
+            if (DorvitecGeneric.IsExistBarcode(GlobalDorvitec.GlobalDorvitecObject.UserID, barcode))
             {
                 return barcode;
             }
@@ -2791,8 +2791,8 @@ namespace EvviLin
                 DataTable barcodeSetting = GlobalDorvitec.CacheManager.GetBarcodeSetting();
                 if (barcodeSetting == null || barcodeSetting.Rows.Count == 0)
                 {
-                    startindex = WregentGeneric.GetOptions("BarcodeStartNum").Trim();
-                    endindex = WregentGeneric.GetOptions("BarcodeEndNum").Trim();
+                    startindex = DorvitecGeneric.GetOptions("BarcodeStartNum").Trim();
+                    endindex = DorvitecGeneric.GetOptions("BarcodeEndNum").Trim();
                     if (startindex != "0" && startindex != "" && endindex != "0" && endindex != "")
                     {
                         int length = GenericObject.ConvertToInt(endindex);
@@ -2830,7 +2830,7 @@ namespace EvviLin
                         }
 
                         //有若干种可能得到条码编号，只要其中一个有符合货号即可
-                        if (!WregentGeneric.IsExistBarcode("",result))
+                        if (!DorvitecGeneric.IsExistBarcode("",result))
                             continue;
 
                         break;
@@ -2948,8 +2948,8 @@ namespace EvviLin
                 return price;
             }
 
-            Dorvitec.Generic.WsDorvitecGeneric.CustomerGoodsPrice cgPrice = WregentGeneric.GetPriceByBatch(ChannelID, goodsNo);
-            if (WregentGeneric.ReturnID > 0)
+            Dorvitec.Generic.WsDorvitecGeneric.CustomerGoodsPrice cgPrice = DorvitecGeneric.GetPriceByBatch(ChannelID, goodsNo);
+            if (DorvitecGeneric.ReturnID > 0)
             {
                 //期货 = Qi_Price; 补货 = Bu_Price;铺货 = Pu_Price; 买断 = Mai_Price
                 if (Type.Trim() == "期货")
@@ -2971,7 +2971,7 @@ namespace EvviLin
             }
             else
             {
-                Utility.ShowMessage(WregentGeneric.ReturnMessage, "");
+                Utility.ShowMessage(DorvitecGeneric.ReturnMessage, "");
             }
             return price;
         }
@@ -3332,7 +3332,7 @@ namespace EvviLin
         #region 查看与重打
         public static void BillPrintRePrintUpdate(DataSet ds, string ModuleID, string _BillNo)
         {
-            int quant = WregentGeneric.GetBillPrintQuantity(ModuleID, _BillNo);  //判断是否重新打印
+            int quant = DorvitecGeneric.GetBillPrintQuantity(ModuleID, _BillNo);  //判断是否重新打印
 
             if (quant >= 1)
             {
@@ -3346,7 +3346,7 @@ namespace EvviLin
                 }
             }
 
-            WregentGeneric.BillPrint(ModuleID, _BillNo);    //加打印记录
+            DorvitecGeneric.BillPrint(ModuleID, _BillNo);    //加打印记录
         }
         #endregion
 
@@ -4023,7 +4023,7 @@ namespace EvviLin
         public static void InitCombobox(ComboBoxEditDorvitec comboBox, Dorvitec.Generic.WsDorvitecGeneric.DictType dict)
         {
             if (comboBox.IsInited && comboBox.OnlyInitOneTime) return;
-            DataSet ds = WregentGeneric.GetDictList(dict);
+            DataSet ds = DorvitecGeneric.GetDictList(dict);
             if (ds != null)
                 InitCombobox((DevExpress.XtraEditors.ComboBoxEdit)comboBox, ds.Tables[0], "");
             comboBox.IsInited = true;
@@ -4145,7 +4145,7 @@ namespace EvviLin
         public static bool ExistGoodsID2(DataTable dtDetail, string goodsID, ref int existIndex)
         {
             goodsID = GenericObject.ConvertSBCCaseToDBCCase(goodsID);
-            int index = WregentGeneric.LocateRowByMultipleValues(dtDetail, new string[] { "Goods_No" }, new object[] { goodsID });
+            int index = DorvitecGeneric.LocateRowByMultipleValues(dtDetail, new string[] { "Goods_No" }, new object[] { goodsID });
             existIndex = index + 1;
             return index >= 0;
         }
@@ -4285,7 +4285,7 @@ namespace EvviLin
 
         public static bool IsNewPromotionMode()
         {
-            return WregentGeneric.GetOptions("EnabledSPromoEx").Trim() == "1";
+            return DorvitecGeneric.GetOptions("EnabledSPromoEx").Trim() == "1";
         }
 
         #region 反射动态调用MEM注挂程序
@@ -4335,8 +4335,8 @@ namespace EvviLin
         public static string FormatVip(string vip)
         {
             char[] charA = vip.ToCharArray();
-            int startIndex = GenericObject.ConvertToInt(WregentGeneric.GetOptions("VipHideIndexStar")) - 1;              //起始位置
-            int endIndex = startIndex + GenericObject.ConvertToInt(WregentGeneric.GetOptions("VipHideIndexLength")) - 1;  //结束位置
+            int startIndex = GenericObject.ConvertToInt(DorvitecGeneric.GetOptions("VipHideIndexStar")) - 1;              //起始位置
+            int endIndex = startIndex + GenericObject.ConvertToInt(DorvitecGeneric.GetOptions("VipHideIndexLength")) - 1;  //结束位置
             char format = '*';
             for (int i = 0; i < charA.Length; i++)
             {
@@ -4353,7 +4353,7 @@ namespace EvviLin
         /// <returns></returns>
         public static bool IsDLInOutShowPriceMode()
         {
-            if (WregentGeneric.GetOptions("DLInOutShowPriceMode").Trim() == "1")
+            if (DorvitecGeneric.GetOptions("DLInOutShowPriceMode").Trim() == "1")
             {               
                 return true;
             }
@@ -4372,7 +4372,7 @@ namespace EvviLin
         {
             bool returnValue = false;
 
-            bool dateExists = WregentGeneric.IsExistsModule(moduleID);
+            bool dateExists = DorvitecGeneric.IsExistsModule(moduleID);
             bool allowEditBillBuildDateRoles = gr.RightListObject.IsHaveModuleRight("AllowEditBillBuildDate");
 
             if (!dateExists)
@@ -4420,7 +4420,7 @@ namespace EvviLin
 
         public static bool IsPosOnlyGetDataFromLocal()
         {
-            return WregentGeneric.GetOptions("PosOnlyGetLocalData") == "1";
+            return DorvitecGeneric.GetOptions("PosOnlyGetLocalData") == "1";
         }
 
         /// <summary>
@@ -4473,7 +4473,7 @@ namespace EvviLin
 
         public static DataSet BillCheckStock2(string customerID, DataSet dsBill, int sizeCount)
         {
-            bool bEnabelStar = WregentGeneric.GetOptions("IsSaveToTempTable").Trim() == "1";   // 保存暂解CST-FY05-50588
+            bool bEnabelStar = DorvitecGeneric.GetOptions("IsSaveToTempTable").Trim() == "1";   // 保存暂解CST-FY05-50588
 
             DataSet ds = new DataSet();
             DataSet goodsList = BillGetGoodsList(dsBill);
@@ -4688,9 +4688,9 @@ namespace EvviLin
         /// </summary>
         public static bool CheckBillDateOverNow(DateTime billDate)
         {
-            if (!GenericObject.IsOffline && WregentGeneric.GetOptions("BillDateNotOverCurDate").Trim() == "1")
+            if (!GenericObject.IsOffline && DorvitecGeneric.GetOptions("BillDateNotOverCurDate").Trim() == "1")
             {
-                if (billDate.Date > WregentGeneric.GetServerDate().Date)
+                if (billDate.Date > DorvitecGeneric.GetServerDate().Date)
                 {
                     ShowMessage("单据日期不能大于当前日期", "提示");
                     return true;
