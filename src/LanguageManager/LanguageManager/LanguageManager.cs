@@ -17,9 +17,7 @@ namespace EvviLin
 
         public static string GetLanguage(string moduleID, string id)
         {
-            string lan = _LanguageID;
-            string result = GetLanguage(moduleID, id, lan);
-            return result;
+            return GetLanguage(moduleID, id, _LanguageID);
         }
 
         private static string _LanguageID = "A";

@@ -38,13 +38,12 @@ namespace EvviLin
 
 
             DateTime now = wsDorvitecGeneric.GetServerDate();//时间
-            DateTime balaceDate = posBalaceDate;//日期
 
             sale.CustomerId = sCustomerId;
             sale.InputDate = now.Date;
-            sale.SalesDate = balaceDate.AddDays(1);
+            sale.SalesDate = posBalaceDate.AddDays(1);
             sale.PostedDate = now.Date;
-            sale.SalesTime = balaceDate.AddDays(1);
+            sale.SalesTime = posBalaceDate.AddDays(1);
             sale.Remark = sRemark;
             sale.UserId = sUserId;
             sale.PostedUser = sUserId;
@@ -59,10 +58,6 @@ namespace EvviLin
 
             sale.UseVipSystem = GlobalDorvitec.VipMode;
 
-            string myHostName = System.Net.Dns.GetHostName();//取得计算机名称
-
-
-
             sale.Detail = new BillDetail[dt.Rows.Count];
             for (int i = 0; i < dt.Rows.Count; i++)
             {
@@ -71,7 +66,7 @@ namespace EvviLin
                 sale.Detail[i].ColorId = dt.Rows[i]["ColorId"].ToString().Trim();
                 sale.Detail[i].GoodsLong = dt.Rows[i]["GoodsLong"].ToString().Trim();
                 sale.Detail[i].GoodsSize = dt.Rows[i]["GoodsSize"].ToString().Trim();
-                sale.Detail[i].Number = (System.Int16)System.Convert.ToInt16(dt.Rows[i]["Quantity"].ToString().Trim());
+                sale.Detail[i].Number = System.Convert.ToInt16(dt.Rows[i]["Quantity"].ToString().Trim());
                 sale.Detail[i].UnitPrice = System.Convert.ToDecimal(dt.Rows[i]["UnitPrice"].ToString().Trim());
                 sale.Detail[i].RetailPrice = System.Convert.ToDecimal(dt.Rows[i]["RetailPrice"].ToString().Trim());
                 sale.Detail[i].BalancePrice = System.Convert.ToDecimal(dt.Rows[i]["BalancePrice"].ToString().Trim());
@@ -182,8 +177,6 @@ namespace EvviLin
             sale.MarketSPromoID = drCheck["MarketSPromoID"].ToString();
             string cheng = drCheck["Money"].ToString();
 
-            string myHostName = System.Net.Dns.GetHostName();//取得计算机名称
-
             sale.Detail = new BillDetail[dtCheckDetail.Rows.Count];
             for (int i = 0; i < dtCheckDetail.Rows.Count; i++)
             {
@@ -192,7 +185,7 @@ namespace EvviLin
                 sale.Detail[i].ColorId = dtCheckDetail.Rows[i]["ColorId"].ToString().Trim();
                 sale.Detail[i].GoodsLong = dtCheckDetail.Rows[i]["GoodsLong"].ToString().Trim();
                 sale.Detail[i].GoodsSize = dtCheckDetail.Rows[i]["GoodsSize"].ToString().Trim();
-                sale.Detail[i].Number = (System.Int16)System.Convert.ToInt16(dtCheckDetail.Rows[i]["Quantity"].ToString().Trim());
+                sale.Detail[i].Number = System.Convert.ToInt16(dtCheckDetail.Rows[i]["Quantity"].ToString().Trim());
                 sale.Detail[i].UnitPrice = System.Convert.ToDecimal(dtCheckDetail.Rows[i]["UnitPrice"].ToString().Trim());
                 sale.Detail[i].RetailPrice = System.Convert.ToDecimal(dtCheckDetail.Rows[i]["RetailPrice"].ToString().Trim());
                 sale.Detail[i].BalancePrice = GenericObject.ConvertToDecimal(dtCheckDetail.Rows[i]["BalancePrice"]);
