@@ -366,13 +366,13 @@ namespace EvviLin
 
         public void GetVipGradeList(ComboBoxEdit Combox)
         {
-            WsDorvitecModule.VipGrade[] groupList;
-            groupList = dorvitecModule.GetVipGradeList();
+            WsDorvitecModule.VipGrade[] vipGradeList;
+            vipGradeList = dorvitecModule.GetVipGradeList();
             if (dorvitecModule.ReturnID > 0)
             {
-                foreach (WsDorvitecModule.VipGrade s in groupList)
+                foreach (WsDorvitecModule.VipGrade vipGrade in vipGradeList)
                 {
-                    Combox.Properties.Items.Add(s.VipGradeName);
+                    Combox.Properties.Items.Add(vipGrade.VipGradeName);
                 }
             }
             else
