@@ -1073,10 +1073,6 @@ namespace EvviLin
         public static bool IsUserVipIntetral(string vip)
         {
             bool lOffline = GenericObject.IsOffline;
-            bool bIsSaveToLocal = false;
-            bool.TryParse(GlobalDorvitec.CacheManager.GetOption("IsSaveToLocal"), out bIsSaveToLocal);
-            bool bEnabelStar = GlobalDorvitec.CacheManager.GetOption("IsSaveToTempTable").Trim() == "1";   // 保存暂解CST-FY05-50588
-
             bool IsTrueVip = (vip.Trim() != "");   // 实体VIP和虚拟VIP
             bool slVip = GlobalDorvitec.VipMode && !lOffline && IsTrueVip;
             return slVip;
@@ -1466,7 +1462,7 @@ namespace EvviLin
                     string brand =  goods.Brand ;
                     decimal mp = DorvitecGeneric.GetMarketPlaceDiscount(goodsNo, customerID,
                             goods.Reserve1, brand);
-                    balancePrice = discountPrice * GenericObject.ConvertToDecimal(mp);
+                    balancePrice = discountPrice * mp;
                 }
             }
             balancePrice = Math.Round(balancePrice, 4);
@@ -1905,32 +1901,29 @@ namespace EvviLin
         /// <param name="gv">要更新的grid</param>
         public static void UpdateAutoCalColumn(int updateRowIndex, GridColumn caseColumn, GridView gv)
         {
-            GridColumn gc = caseColumn;
-            int rowIndex = updateRowIndex;
-
-            if (gc.FieldName == "UnitPrice" || gc.FieldName == "Counts" || gc.FieldName == "GoodsID")
+            if (caseColumn.FieldName == "UnitPrice" || caseColumn.FieldName == "Counts" || caseColumn.FieldName == "GoodsID")
             {
-                gv.SetRowCellValue(rowIndex, "Money",
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "UnitPrice")) *
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "Counts")));
+                gv.SetRowCellValue(updateRowIndex, "Money",
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "UnitPrice")) *
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "Counts")));
             }
-            if (gc.FieldName == "RetailPrice" || gc.FieldName == "Counts" || gc.FieldName == "GoodsID")
+            if (caseColumn.FieldName == "RetailPrice" || caseColumn.FieldName == "Counts" || caseColumn.FieldName == "GoodsID")
             {
-                gv.SetRowCellValue(rowIndex, "RetailMoney",
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "RetailPrice")) *
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "Counts")));
+                gv.SetRowCellValue(updateRowIndex, "RetailMoney",
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "RetailPrice")) *
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "Counts")));
             }
-            if (gc.FieldName == "BalancePrice" || gc.FieldName == "Counts" || gc.FieldName == "GoodsID")
+            if (caseColumn.FieldName == "BalancePrice" || caseColumn.FieldName == "Counts" || caseColumn.FieldName == "GoodsID")
             {
-                gv.SetRowCellValue(rowIndex, "BalanceMoney",
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "BalancePrice")) *
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "Counts")));
+                gv.SetRowCellValue(updateRowIndex, "BalanceMoney",
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "BalancePrice")) *
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "Counts")));
             }
-            if (gc.FieldName == "InPrice" || gc.FieldName == "Counts" || gc.FieldName == "GoodsID")
+            if (caseColumn.FieldName == "InPrice" || caseColumn.FieldName == "Counts" || caseColumn.FieldName == "GoodsID")
             {
-                gv.SetRowCellValue(rowIndex, "InMoney",
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "InPrice")) *
-                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(rowIndex, "Counts")));
+                gv.SetRowCellValue(updateRowIndex, "InMoney",
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "InPrice")) *
+                     GenericObject.ConvertToDecimal(gv.GetRowCellValue(updateRowIndex, "Counts")));
             }
         }
 
@@ -3126,7 +3119,6 @@ namespace EvviLin
         {
             GridColumn gcol = gv.FocusedColumn;
             DataRow drFocused = gv.GetFocusedDataRow();
-            int focusedRowHandle = gv.FocusedRowHandle;
 
             bool flag = gcol.FieldName == ColumnName ? true : false;
 
@@ -3157,7 +3149,6 @@ namespace EvviLin
         {
             GridColumn gcol = gv.FocusedColumn;
             DataRow drFocused = gv.GetFocusedDataRow();
-            int focusedRowHandle = gv.FocusedRowHandle;
 
             bool[] fs = new bool[Cols.Length];
             int sumFs = 0;
@@ -4025,7 +4016,7 @@ namespace EvviLin
             if (comboBox.IsInited && comboBox.OnlyInitOneTime) return;
             DataSet ds = DorvitecGeneric.GetDictList(dict);
             if (ds != null)
-                InitCombobox((DevExpress.XtraEditors.ComboBoxEdit)comboBox, ds.Tables[0], "");
+                InitCombobox(comboBox, ds.Tables[0], "");
             comboBox.IsInited = true;
         }
 
